@@ -58,6 +58,7 @@ public class ModuleTests : IDisposable {
         module.Unload();
         Assert.Equal(new Vector2(48, -14), player.CameraTarget);
         Assert.True(EndsLevel(new Ch9BadelineBoostDontEndLevel(new EntityData(), Vector2.Zero)));
+        // Dispose unloads it again.
         module.Load();
     }
 }
