@@ -27,7 +27,7 @@ public class ReverseYOffsetsTrigger : Trigger {
     private static ILHook ilHook_Player_get_CameraTarget;
 
     internal static void Load() {
-        ilHook_Player_get_CameraTarget = new ILHook(typeof(Player).GetMethod("get_CameraTarget", BindingFlags.Public | BindingFlags.Instance), Player_get_cameraTarget);
+        ilHook_Player_get_CameraTarget = new ILHook(typeof(Player).GetMethod("get_CameraTarget", BindingFlags.Public | BindingFlags.Instance), Player_get_CameraTarget);
     }
 
     internal static void Unload() {
@@ -35,7 +35,7 @@ public class ReverseYOffsetsTrigger : Trigger {
         ilHook_Player_get_CameraTarget = null;
     }
 
-    private static void Player_get_cameraTarget(ILContext il) {
+    private static void Player_get_CameraTarget(ILContext il) {
         ILCursor cursor = new ILCursor(il);
 
         // The cursor stops before the Vector2 addition that is followed by a store to local 1; if
